@@ -6,7 +6,7 @@ using NorriLix;
 
 public enum CharacterAnimationType
 {
-	IDLE, HAPPY1, HAPPY2, SAD, WIN, TEN_SEC
+	IDLE, HAPPY1, HAPPY2, SAD, WIN, TEN_SEC, NONE, HAPPY, WORRY, FRIGHTEN
 }
 
 public class AnimationCharacterControl : MonoBehaviour 

@@ -465,6 +465,7 @@ public class GamePlayController : MonoBehaviour
 
         AnimationCharacterControl.Instance.Character(PlayerDataManager.Instance.currentCharacter);
         starterCharacterList.Add(characterConfig.GetCharacterDataByID(PlayerDataManager.Instance.currentCharacter));
+        exceptCookNumber.Add(characterConfig.characterDataList.IndexOf(starterCharacterList[0]));
         for (int i = 0; i < 4; i++)
         {
             int rand = UnityEngine.Random.Range(0, characterConfig.characterDataList.Count);
@@ -928,7 +929,7 @@ public class GamePlayController : MonoBehaviour
                 CardControl card = cs[j, k];
                 if (!SpecialController.Instance.IsSpecialCard(card))
                 {
-                    if (card.status != CardControl.Status.DISPLAYING)
+                    if (card.status != CardControl.Status.OPEN)
                     {
                         card.MustOpenCard();
                     }

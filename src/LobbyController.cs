@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using NorriLix;
-using NorriLix.Common;
 using Social = NorriLix.Social;
 
 using Facebook;

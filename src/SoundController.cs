@@ -237,7 +237,7 @@ public class SoundController : MonoBehaviour {
 		foregroundSoud.Play();
 		// The voice key is the current character plus "_worry"; characters without such a clip get
 		// only the warning loop.
-		string animalID = GamePlayController.Instance.Player.currentCharacter+"_worry";
+		string animalID = PlayerDataManager.Instance.currentCharacter+"_worry";
 		if(idToAnimalVoiceDic.ContainsKey(animalID)){
 			lastTenSecAnimalSound.volume = NGUITools.soundVolume;
 			lastTenSecAnimalSound.clip = idToAnimalVoiceDic[animalID];

@@ -212,12 +212,11 @@ public class TopController : MonoBehaviour
 
     public void ShowPopup(string str)
     {
-        LobbyController.Instance.currentPage = PageType.TopPopup;
-
         // Each popup first closes the heart purchase and both shops.
         HeartController.Instance.ClosePurchaseHeart();
         CloseMoneyShop();
         CloseDiamondShop();
+        LobbyController.Instance.currentPage = PageType.TopPopup;
 
         popupLB.text = str;
         topicLB.text = "Purchase";
@@ -226,11 +225,10 @@ public class TopController : MonoBehaviour
 
     public void ShowPopup(string _topic, string _detail)
     {
-        LobbyController.Instance.currentPage = PageType.TopPopup;
-
         HeartController.Instance.ClosePurchaseHeart();
         CloseMoneyShop();
         CloseDiamondShop();
+        LobbyController.Instance.currentPage = PageType.TopPopup;
 
         popupLB.text = _detail;
         topicLB.text = _topic;

@@ -236,9 +236,9 @@ public class VIPUIController : MonoBehaviour {
 	}
 	
 	public void OpenTopupPopup(bool isSuccess, string id, string _text = ""){
-		LobbyController.Instance.currentPage = PageType.Vipshop3;
-		// HideVIPStore sets the page back to Main, so the Vipshop3 value set above is overwritten.
+		// HideVIPStore sets the page back to Main, so Vipshop3 is set after it.
 		HideVIPStore();
+		LobbyController.Instance.currentPage = PageType.Vipshop3;
 		blackBlockUISpr.SetActive(true);
 		topupPanel.transform.localPosition = Vector3.zero;
 		UIAnimationController.Instance.ScaleInPopup(topupPanel);

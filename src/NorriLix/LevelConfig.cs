@@ -25,7 +25,7 @@ namespace NorriLix
 			{
 				_level += levelDataList[i].exp;
 
-				if (exp <= _level)
+				if (exp < _level)
 				{
 					return levelDataList[i - 1];
 				}
