@@ -33,7 +33,7 @@ public static partial class GameHost
 	}
 
 	/// <summary>
-	/// Runs one typed line: `object Method [object]`, `wait s`, `key KeyCode`, `type input text`, `show`, `net on|off`, `quit`.
+	/// Runs one typed line: `object Method [object]`, `wait s`, `key KeyCode`, `type input text`, `show`, `net on|off`, `pause`, `resume`, `quit`.
 	/// Returns what the line prints (null when nothing).
 	/// </summary>
 	public static string Do(string line)
@@ -72,6 +72,11 @@ public static partial class GameHost
 				return null;
 			case "net":
 				Device.Connected = words.Length > 1 && words[1] == "on";
+				return null;
+			case "pause":
+			case "resume":
+				Engine.Pause(words[0] == "pause");
+				Engine.Frame(Step);
 				return null;
 		}
 		if (words.Length < 2) return "unknown line: " + words[0];

@@ -185,7 +185,8 @@ public class CloudControl : MonoBehaviour {
             else if (t.IsCompleted)
             {
                 _nextSessionTimeStr = t.Result;
-                nextSessionTimeSpan = TimeSpan.FromMilliseconds(long.Parse(_nextSessionTimeStr));
+                // Whole seconds only: Update counts down a second at a time and starts a new week at exactly zero.
+                nextSessionTimeSpan = TimeSpan.FromSeconds(long.Parse(_nextSessionTimeStr) / 1000);
                 Debug.Log("Day: " + nextSessionTimeSpan.Days + " Hour: " + nextSessionTimeSpan.Hours + " Minute: " + nextSessionTimeSpan.Minutes + " Seconds: " + nextSessionTimeSpan.Seconds);
             }
         });
@@ -734,7 +735,7 @@ public class CloudControl : MonoBehaviour {
                 {
                     if (_startDay <= MissionController.Instance.DateTime.ToLocalTime())
                     {
-                        if (MissionController.Instance.DateTime.ToLocalTime() <= _endDay)
+                        if (MissionController.Instance.DateTime.ToLocalTime().Date <= _endDay)
                         {
                             var newsData = new NewsData();
 

@@ -576,8 +576,8 @@ public class GamePlayController : MonoBehaviour
                 if (selectingCard.cardData.id == selectingCard2.cardData.id)
                 {
                     ParticleController.Instance.ShowParticleOnRightCard(destroyCard[0].gameObject, destroyCard[1].gameObject);
-                    SpecialController.Instance.CheckFreeCard();
                     StartDeleteCard(destroyCard);
+                    SpecialController.Instance.CheckFreeCard();
                     ResetSelectedCard();
                     SoundController.Instance.PlaySFX(SoundController.SFXType.RIGHTCARD);
                     SoundController.Instance.PlayAnimalSFX(PlayerDataManager.Instance.currentCharacter + "_right");

@@ -189,7 +189,8 @@ public class LobbyController : MonoBehaviour {
 			loadingPanel.SetActive(false);
 			CancelInvoke("LostConnected");
 			isLoadingFinish = false;
-			currentPage = PageType.Main;
+			// The player-of-the-week popup may already be open; the back key must still close it.
+			if (currentPage == PageType.Loading) currentPage = PageType.Main;
 			if (!VIPManager.Instance.IsVIPMode) {
 				// A current character that is still the "[string]" marker means no pet was chosen
 				// yet, so the pet panel is forced open instead.

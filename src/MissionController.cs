@@ -62,7 +62,6 @@ public class MissionController : MonoBehaviour {
 	public void LoadAll(){
 		
 		StartCoroutine(GetAllDailyMission());
-		StartCoroutine(GetAndSetTime());
 	}
 	
 	void Update(){
@@ -84,8 +83,8 @@ public class MissionController : MonoBehaviour {
 		
 		ParseQuery<ParseObject> query = ParseObject.GetQuery("DailyMission");
 		IEnumerable<ParseObject> parseDailyMissionList = null;
-		// Any failed query leaves the list null and no missions are added, yet CheckAndSetMission
-		// still runs.
+		// Any failed query leaves the list null and no missions are added, yet the server time,
+		// the period list and CheckAndSetMission still follow.
 		var task = query.FindAsync ().ContinueWith(t => {
 			if (t.IsCompleted){
 				 parseDailyMissionList = t.Result;
@@ -113,10 +112,8 @@ public class MissionController : MonoBehaviour {
 			}
 		}
 		
-		// Daily and period selection run when the daily query ends, possibly before the server
-		// time and period list have arrived; then currentPeriodMission is still null and the
-		// period mission is reset to empty.
-		CheckAndSetMission();
+		// Daily and period selection run once the server time and the period list have arrived.
+		StartCoroutine(GetAndSetTime());
 	}
 	
 	public void CheckAndSetMission(){
@@ -233,7 +230,7 @@ public class MissionController : MonoBehaviour {
 		// against endTime.Ticks.
 		if(missionProfile.PeriodMission.MissionTime == 0 ||
 		   currentPeriodMission == null || 
-		   missionProfile.PeriodMission.MissionTime > currentPeriodMission.endTime.Ticks) {
+		   missionProfile.PeriodMission.MissionTime != currentPeriodMission.endTime.Ticks) {
 		
 			SetPeriodMission();
 		}
@@ -425,6 +422,7 @@ public class MissionController : MonoBehaviour {
 			}
 		}
 		
+		CheckAndSetMission();
 	}
 	#endregion
 	#endregion

@@ -1,5 +1,7 @@
-// Stand-in for the Facebook SDK (FB, FBResult, FacebookDelegate): each call is answered at once by FacebookService.
+// Stand-in for the Facebook SDK (FB, FBResult, FacebookDelegate): FacebookService answers each call; as from the
+// real service, API, AppRequest and Feed answers reach their callback on the next frame.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Facebook
 {
@@ -33,14 +35,16 @@ namespace Facebook
 
 		public static void API(string query, HttpMethod method, FacebookDelegate callback)
 		{
-			callback(FacebookService.Api(query, method));
+			FBResult _result = FacebookService.Api(query, method);
+			Engine.Later(() => callback(_result));
 		}
 
 		// The request dialog: the stand-in player picks every friend unless "to" names them.
 		public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients,
 			string data, string title, FacebookDelegate callback)
 		{
-			callback(FacebookService.AppRequest(message, to, data, title));
+			FBResult _result = FacebookService.AppRequest(message, to, data, title);
+			Engine.Later(() => callback(_result));
 		}
 
 		public static void Feed(string toId = "", string link = "", string linkName = "", string linkCaption = "", string linkDescription = "",
@@ -50,7 +54,7 @@ namespace Facebook
 			FBResult _result = FacebookService.Feed(toId, link, linkName, linkCaption, linkDescription, picture);
 			if (callback != null)
 			{
-				callback(_result);
+				Engine.Later(() => callback(_result));
 			}
 		}
 	}

@@ -19,6 +19,7 @@ namespace UnityEngine
 		private static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
 		private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		private static string pendingLevel;
+		private static List<Action> later = new List<Action>();
 		internal static HashSet<KeyCode> keysNext = new HashSet<KeyCode>(), keysNow = new HashSet<KeyCode>();
 		internal static int frameCount;
 		internal static double time, realTime;
@@ -35,6 +36,7 @@ namespace UnityEngine
 			destroys.Clear();
 			Scheduler.Clear();
 			pendingLevel = null;
+			later = new List<Action>();
 			keysNext.Clear();
 			keysNow.Clear();
 			frameCount = 0;
@@ -77,6 +79,8 @@ namespace UnityEngine
 			realTime += dt;
 			keysNow = keysNext;
 			keysNext = new HashSet<KeyCode>();
+			List<Action> answers = later;
+			later = new List<Action>();
 
 			List<MonoBehaviour> scripts = Scripts();
 			foreach (MonoBehaviour b in scripts)
@@ -89,6 +93,7 @@ namespace UnityEngine
 				}
 			}
 			foreach (MonoBehaviour b in scripts) if (b.started && Runs(b)) Send(b, "Update");
+			foreach (Action answer in answers) Guard(answer);
 			Scheduler.Run();
 			foreach (MonoBehaviour b in scripts) if (b.started && Runs(b)) Send(b, "LateUpdate");
 
@@ -112,6 +117,15 @@ namespace UnityEngine
 		}
 
 		public static void Press(KeyCode key) { keysNext.Add(key); }
+
+		/// <summary>Runs the action in the next frame, as an outside service's answer arrives (stand-ins use it).</summary>
+		public static void Later(Action action) { later.Add(action); }
+
+		// The phone leaves (true) or comes back to (false) the game: OnApplicationPause on every running script.
+		public static void Pause(bool paused)
+		{
+			Call(() => { foreach (MonoBehaviour b in Scripts()) if (Runs(b) && FindMethod(b.GetType(), "OnApplicationPause", 1) != null) CallMethod(b, "OnApplicationPause", paused); });
+		}
 
 		internal static void Register(GameObject go) { all.Add(go); }
 		internal static void RequestLevel(string name) { pendingLevel = name; }
