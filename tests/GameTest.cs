@@ -17,6 +17,8 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Console.SetOut(log);
+		// The seed's news, missions and VIP dates are around this day.
+		Parse.ParseServer.Now = () => new DateTime(2026, 12, 14, 9, 0, 0, DateTimeKind.Utc);
 		GameHost.Start(folder);
 	}
 
