@@ -11,10 +11,11 @@ public static partial class GameHost
 {
 	public const float Step = 0.05f;
 
-	public static void Start(string dataFolder, bool rooted = false)
+	/// <summary>Starts the game on that phone folder; the server keeps its rows in serverFolder (null: in memory only).</summary>
+	public static void Start(string dataFolder, bool rooted = false, string serverFolder = null)
 	{
 		Engine.Reset(dataFolder);
-		Parse.ParseServer.Reset();
+		Parse.ParseServer.Reset(serverFolder);
 		Facebook.FacebookService.Reset();
 		Store.AppStore.Reset();
 		VIPService.VipCheckService.Reset();
@@ -42,7 +43,7 @@ public static partial class GameHost
 		{
 			return Run(line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
 		}
-		catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+		catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidCastException)
 		{
 			return "can't read the line: " + line;
 		}
@@ -109,6 +110,8 @@ public static partial class GameHost
 				if (value == null) return "no active object " + arg + " for " + method;
 				args = new[] { value };
 			}
+			string off = Off(script, method, go, args.FirstOrDefault());
+			if (off != null) return off;
 			Engine.Call(() =>   // on the engine's thread, so the scripts' task continuations run in order
 			{
 				try
@@ -124,6 +127,32 @@ public static partial class GameHost
 			return null;
 		}
 		return objectName + " has no script with a public method " + method + (arg == null ? "()" : "(x)");
+	}
+
+	// Null when a button that makes this tap is on (or no button makes it), else "<button> is off".
+	private static string Off(MonoBehaviour script, string method, GameObject go, object arg)
+	{
+		string[] fields;
+		List<GameObject> buttons = new List<GameObject>();
+		if (TapButtons.TryGetValue(script.GetType().Name + "." + method, out fields))
+		{
+			foreach (string field in fields)
+			{
+				string[] parts = field.Split('.');
+				object owner = parts.Length == 1 ? script
+					: script.GetType().Assembly.GetType(parts[0]).GetProperty("Instance").GetValue(null);
+				object value = owner.GetType().GetField(parts[parts.Length - 1]).GetValue(owner);
+				buttons.Add(value as GameObject ?? (value as Component).gameObject);
+			}
+		}
+		else
+		{
+			GameObject argObject = arg as GameObject ?? (arg is Component c ? c.gameObject : null);
+			buttons.AddRange(new[] { go, argObject }.Where(g => g != null && g.GetComponent<UIButton>() != null));
+		}
+		if (buttons.Count == 0 || buttons.Any(b => b.activeInHierarchy && OnScreen(b.transform)
+			&& (b.GetComponent<UIButton>() == null || b.GetComponent<UIButton>().isEnabled))) return null;
+		return string.Join(" or ", buttons.Select(b => b.name)) + " is off";
 	}
 
 	private static object Argument(string text, Type type)

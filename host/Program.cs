@@ -7,20 +7,19 @@ public static class Program
 {
 	public static void Main(string[] args)
 	{
-		string data = null;
+		string data = null, server = null;
 		bool rooted = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+			else if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
 			else if (args[i] == "--rooted") rooted = true;
 		}
-		if (data == null)
-		{
-			string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-			data = string.IsNullOrEmpty(local) ? "save" : Path.Combine(local, "NorriLixCardGame");
-		}
+		string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+		if (data == null) data = string.IsNullOrEmpty(local) ? "save" : Path.Combine(local, "NorriLixCardGame");
+		if (server == null) server = string.IsNullOrEmpty(local) ? "NorriLixServer" : Path.Combine(local, "NorriLixServer");
 
-		GameHost.Start(data, rooted);
+		GameHost.Start(data, rooted, server);
 		string line;
 		while (!Engine.Quit && (line = Console.ReadLine()) != null)
 		{

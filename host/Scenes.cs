@@ -7,6 +7,32 @@ public static partial class GameHost
 {
 	private static GameObject managers;
 
+	// The buttons or panels in the scenes that make a tap, as their onClick would: "Script.Method" -> that
+	// script's fields, or "Other.field" of another script's Instance. Taps not named here need no button
+	// but the tapped row or the argument itself where that is a button.
+	private static readonly Dictionary<string, string[]> TapButtons = new Dictionary<string, string[]>
+	{
+		{ "TitleController.StartGame", new[] { "playBT", "logInFacebookBT" } },
+		{ "TitleController.StartGameFromGuest", new[] { "guestBT" } },
+		{ "LobbyController.OpenMailbox", new[] { "mailBT" } },
+		{ "LobbyController.InviteFriend", new[] { "inviteBT" } },
+		{ "LobbyController.BackToTitle", new[] { "privateBaceToTitleBT" } },
+		{ "OfferwallUIManager.Open", new[] { "LobbyController.freecoinBT" } },
+		{ "VIPUIController.ShowVIPPanel", new[] { "vipBT" } },
+		{ "VIPUIController.ShowVIPStore", new[] { "vipPanel" } },
+		{ "TutorialController.NextTutorial", new[] { "nextBT" } },
+		{ "TutorialController.PrevTutorial", new[] { "prevBT" } },
+		{ "SpecialController.ActiveSkill", new[] { "GamePlayController.powerBT" } },
+		{ "SpecialController.HintItem", new[] { "hintBT" } },
+		{ "ResultController.RestartGame", new[] { "resultPanel" } },
+		{ "ResultController.GoToMainMenu", new[] { "resultPanel" } },
+		{ "ResultController.CloseLevelupPanel", new[] { "levelupPanel" } },
+		{ "ResultController.ShareLevelup", new[] { "levelupPanel" } },
+		{ "ResultController.CloseOvertake", new[] { "overtakePanel" } },
+		{ "ResultController.ShareOvertake", new[] { "overtakePanel" } },
+		{ "MailControl.GetItem", new[] { "getButton" } },
+	};
+
 	private static AudioClip Clip(string name)
 	{
 		return AudioClip.Create(name, 1, 1, 44100, false);

@@ -253,7 +253,7 @@ public class GamePlayTests : GameTest, IDisposable
 		Assert.Equal(63, Game.TimeLimit);
 		Match("dog");
 		Match("dog");
-		Assert.False(Game.powerBT.isEnabled);
+		Assert.Equal("powerBT is off", Do("Special ActiveSkill"));
 		Match("dog");
 		Assert.True(Game.powerBT.isEnabled);
 		Assert.True(Until(() => Game.timeLB.text == "7"));
@@ -294,7 +294,7 @@ public class GamePlayTests : GameTest, IDisposable
 		Do("wait 3");
 		Assert.False(Game.IsShowAllCard);
 		Assert.All(Cards, c => Assert.Equal(Status.CLOSE, c.status));
-		Assert.False(Special.hintBT.isEnabled);
+		Assert.Equal("hintBT is off", Do("Special HintItem"));
 	}
 
 	[Fact]
@@ -360,9 +360,12 @@ public class GamePlayTests : GameTest, IDisposable
 		Assert.Equal((3, 210, 5000 + int.Parse(Game.Coin) + ""), (Profile.Exp, Profile.HighScore, Profile.Money));
 		Assert.Contains(ParseServer.Rows("Score"), r => (string)r["uid"] == NorriLix.Social.UserID && Convert.ToInt32(r["score"]) == 210);
 		Assert.Contains("<Exp>3</Exp>", (string)ParseServer.Rows("Save").Single(r => (string)r["uid"] == NorriLix.Social.UserID)["PlayerProfile"]);
+		Assert.Equal("overtakePanel is off", Do("Result ShareOvertake"));
 		Do("Result RestartGame", "wait 1");
 		Assert.Equal("GamePlay", Scene);
 		Assert.False(Game.IsGameOver);
+		Assert.Equal("resultPanel is off", Do("Result GoToMainMenu"));
+		Assert.True(Until(() => Shown(Result.resultPanel)));
 		Do("Result GoToMainMenu", "wait 1");
 		Assert.Equal("Lobby", Scene);
 	}
@@ -498,11 +501,14 @@ public class GamePlayTests : GameTest, IDisposable
 		ToLobbyAsFacebook();
 		Do("Lobby ChangePet Pet#1", "Lobby CloseBalloonTutorial", "Lobby CloseWelcomeGift", "Lobby GoToPlayScene", "wait 2");
 		int heartTime = CloudControl.Instance.LastHeartUpdated;
-		Do("Result ShowResult 100", "Result GoToMainMenu", "wait 3", "Lobby BackToTitle", "wait 2");
-		foreach (string file in Directory.GetFiles(folder, "*Profile.xml")) File.Delete(file);
-		Do("Title StartGame", "wait 3");
+		Do("Result ShowResult 100", "Result GoToMainMenu", "wait 3");
+		string[] money = { Profile.Money, Profile.Diamond };
+		Directory.Delete(folder, true);   // a new phone, and the server started again from its file
+		Restart();
+		Do("Term GoToTitle", "wait 1", "Title StartGame", "wait 3");
 		Assert.Equal("Lobby", Scene);
 		Assert.Equal(("dog", "4", 1), (Profile.currentCharacter, Profile.Heart, Profile.Exp));
+		Assert.Equal(money, new[] { Profile.Money, Profile.Diamond });
 		Assert.True(heartTime > 0);
 		Assert.Equal(heartTime, ParseServer.Rows("Save").Single(r => (string)r["uid"] == "10001").Get<int>("HeartUpdate"));
 	}
@@ -517,11 +523,10 @@ public class GamePlayTests : GameTest, IDisposable
 		Tap(two);
 		Assert.Contains(Sound.sfxSoundList, s => s.isPlaying && s.clip.name.StartsWith("rightCard"));
 		Assert.Contains(Sound.sfxSoundList, s => s.isPlaying && s.clip.name.StartsWith("cat_right_"));
-		Do("Result GoToMainMenu", "wait 1");
+		Do("Result ShowResult 100", "Result GoToMainMenu", "wait 1");
 		Assert.Equal(("bgmMenu", true), (Sound.bgmSound.clip.name, Sound.bgmSound.isPlaying));
 		Sound.ChangeBGMVolume(0.4f);
-		GameHost.Start(folder);
-		Do("wait 0.1");
+		Restart();
 		Assert.Equal(0.4f, Sound.bgmSound.volume);
 	}
 

@@ -11,6 +11,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	protected readonly string server = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	protected readonly StringWriter log = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 
@@ -19,13 +20,13 @@ public abstract class GameTest : IDisposable
 		Console.SetOut(log);
 		// The seed's news, missions and VIP dates are around this day.
 		Parse.ParseServer.Now = () => new DateTime(2026, 12, 14, 9, 0, 0, DateTimeKind.Utc);
-		GameHost.Start(folder);
+		GameHost.Start(folder, false, server);
 	}
 
 	public void Dispose()
 	{
 		Console.SetOut(console);
-		Directory.Delete(folder, true);
+		foreach (string dir in new[] { folder, server }.Where(Directory.Exists)) Directory.Delete(dir, true);
 	}
 
 	/// <summary>Types the lines as a player would and returns what they printed.</summary>
@@ -52,6 +53,13 @@ public abstract class GameTest : IDisposable
 	protected static string Scene
 	{
 		get { return Application.loadedLevelName; }
+	}
+
+	/// <summary>Starts the game again, on that phone folder (this test's by default) and the same server, and waits for Init.</summary>
+	protected void Restart(string phone = null)
+	{
+		GameHost.Start(phone ?? folder, false, server);
+		Do("wait 4.1");
 	}
 
 	/// <summary>From the first launch through the terms to the Title scene.</summary>

@@ -71,9 +71,9 @@ public class LobbyTests : GameTest
 	{
 		ToLobbyAsGuest();
 
-		Assert.False(Lobby.freecoinBT.isEnabled || Lobby.mailBT.isEnabled || Lobby.inviteBT.isEnabled);
+		Assert.Equal("freecoinBT is off\nmailBT is off\ninviteBT is off\nvipBT is off",
+			Do("Offerwall Open", "Lobby OpenMailbox", "Lobby InviteFriend", "VIP ShowVIPPanel"));
 		Assert.False(Lobby.missionPanel.activeSelf);
-		Assert.False(Script<VIPUIController>().vipBT.isEnabled);
 		Assert.True(Shown("privateBaceToTitleBT"));
 		Assert.Equal(new[] { "1 Guest  0" }, Board(Lobby.topFriendGrid));
 		Assert.Equal(1, Lobby.topWorldGrid.transform.childCount);
@@ -87,7 +87,7 @@ public class LobbyTests : GameTest
 		ToLobbyAsGuest();
 		Do("Lobby ChangeTab topWorldBT");
 		Assert.Equal(Vector3.zero, Lobby.topWorldGroup.transform.localPosition);
-		Assert.False(Lobby.topWorldBT.isEnabled);
+		Assert.Equal("topWorldBT is off", Do("Lobby ChangeTab topWorldBT"));
 		Assert.True(Lobby.topFriendBT.isEnabled);
 		Assert.DoesNotContain("topFriendGrid", GameHost.Show());
 
@@ -216,7 +216,8 @@ public class LobbyTests : GameTest
 	{
 		ToLobbyAsFacebook();
 		Assert.Contains("DailyReward: Daily reward given for " + ParseServer.Now().ToString("yyyy-MM-dd"), log.ToString());
-		Do("Lobby BackToTitle", "wait 2", "Title StartGame", "wait 3");
+		Restart();
+		Do("Title StartGame", "wait 3");
 		Assert.Contains("DailyReward: Daily reward already given today", log.ToString());
 	}
 
@@ -258,13 +259,14 @@ public class LobbyTests : GameTest
 	[InlineData("Top ShowPopup Hi", PageType.TopPopup, "popupPanel")]
 	[InlineData("Tutorial OpenTutorial", PageType.Tutorial, "tutorialPanel")]
 	[InlineData("VIP ShowVIPPanel", PageType.Vipshop1, "vipPanel")]
-	[InlineData("VIP ShowVIPStore", PageType.Vipshop2, "buyByCreditPanel")]
+	[InlineData("VIP ShowVIPPanel;VIP ShowVIPStore", PageType.Vipshop2, "buyByCreditPanel")]
 	[InlineData("VIP OpenTopupSMS", PageType.VipAddTel, "addTelPanel")]
 	public void BackKeyClosesTheOpenPage(string open, PageType page, string panel)
 	{
 		SaveRow("10001", "Facebook", 0, 1, 0);
 		ToLobbyAsFacebook();
-		Do(open, "wait 0.5");
+		Do(open.Split(';'));
+		Do("wait 0.5");
 		Assert.Equal(page, Lobby.currentPage);
 		Assert.True(Shown(panel));
 

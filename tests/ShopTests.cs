@@ -461,11 +461,12 @@ public class ShopTests : GameTest
 		Assert.True(Shown("tutorialPanel"));
 		Assert.Equal("Tap two cards. A matching pair scores and gives its coins.", tutorial.textLB.text);
 		Assert.Equal("Tutor1", tutorial.picSpr.spriteName);
-		Assert.False(tutorial.prevBT.gameObject.activeSelf);
+		Assert.Equal("prevBT is off", Do("Tutorial PrevTutorial"));
+		Assert.Equal("Tutor1", tutorial.picSpr.spriteName);
 
 		Do("Tutorial NextTutorial", "Tutorial NextTutorial", "Tutorial NextTutorial");
 		Assert.Equal("Tutor4", tutorial.picSpr.spriteName);
-		Assert.False(tutorial.nextBT.gameObject.activeSelf);
+		Assert.Equal("nextBT is off", Do("Tutorial NextTutorial"));
 		Assert.True(tutorial.prevBT.gameObject.activeSelf);
 		Do("Tutorial PrevTutorial");
 		Assert.Equal("A full meter lets your pet use its skill.", tutorial.textLB.text);
@@ -502,7 +503,8 @@ public class ShopTests : GameTest
 		Assert.All(ParseServer.Rows("Credit"), r => Assert.Equal("Y", r["acceptStatus"]));
 		Assert.Contains("<Money>1300</Money>", SaveRow().Get<string>("PlayerProfile"));
 
-		Do("Lobby BackToTitle", "wait 2", "Title StartGame", "wait 3");
+		Restart();
+		Do("Title StartGame", "wait 3");
 		Assert.Equal("Lobby", Scene);
 		Assert.Equal("1300", Profile.Money);
 		Assert.False(Shown("GotCredit/panel"));

@@ -38,8 +38,7 @@ public class StartTests : GameTest
 		Assert.Equal("Term", Scene);
 		Assert.True(PlayerPrefs.HasKey("Term"));
 
-		GameHost.Start(folder);
-		Do("wait 4.1");
+		Restart();
 		Assert.Equal("Title", Scene);
 	}
 
@@ -59,6 +58,8 @@ public class StartTests : GameTest
 		TitleController title = Script<TitleController>();
 		Assert.True(Shown("rootPanel"));
 		Assert.False(title.playBT.isEnabled || title.logInFacebookBT.isEnabled || title.guestBT.isEnabled);
+		Assert.Equal("guestBT is off\nplayBT or logInFacebookBT is off", Do("Title StartGameFromGuest", "Title StartGame", "wait 3"));
+		Assert.Equal("Title", Scene);
 
 		Do("Title CloseRootPanel");
 		Assert.False(Shown("rootPanel"));
@@ -98,7 +99,8 @@ public class StartTests : GameTest
 		Assert.Equal(vipNumber ? VIPType.ActiveUnLimitTime : VIPType.Nothing, VIPManager.Instance.vipType);
 		Assert.Equal(1, PlayerPrefs.GetInt("Connected"));
 
-		Do("Lobby BackToTitle", "wait 2");
+		Assert.Equal("privateBaceToTitleBT is off", Do("Lobby BackToTitle"));
+		Restart();
 		Assert.True(Shown("playBT"));
 		Assert.False(Shown("guestBT") || Shown("logInFacebookBT"));
 	}
@@ -139,19 +141,21 @@ public class StartTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("Lobby GoToPlayScene")]
-	[InlineData("Top BuyMoney CoinPack#0")]
-	[InlineData("IAP Purchase DiamondPack#0")]
-	[InlineData("VIP TopupVIP VIPPack#0")]
-	public void OfflineLobbyActionOpensPopupAndChangesNothing(string line)
+	[InlineData("wait 0", "Lobby GoToPlayScene")]
+	[InlineData("Top ShowMoneyShop", "Top BuyMoney CoinPack#0")]
+	[InlineData("Top ShowDiamondShop", "IAP Purchase DiamondPack#0")]
+	[InlineData("VIP ShowVIPPanel;VIP ShowVIPStore", "VIP TopupVIP VIPPack#0")]
+	public void OfflineLobbyActionOpensPopupAndChangesNothing(string open, string line)
 	{
-		ToLobbyAsGuest();
+		ToLobbyAsFacebook();
 		Store.AppStore.AnswerPaid(true);
+		string[] before = { Profile.Heart, Profile.Money, Profile.Diamond };
+		Do(open.Split(';'));
 		Do("net off", line, "wait 2");
 
 		Assert.True(PopupOpen);
 		Assert.Equal("Lobby", Scene);
-		Assert.Equal(new[] { "5", "1000", "5" }, new[] { Profile.Heart, Profile.Money, Profile.Diamond });
+		Assert.Equal(before, new[] { Profile.Heart, Profile.Money, Profile.Diamond });
 		Assert.Empty(Store.AppStore.History);
 
 		Do("LostConnect ClosePopup");
@@ -186,11 +190,11 @@ public class StartTests : GameTest
 	public void EscapeQuitsOnTitleAndClosesLobbyPage()
 	{
 		ToLobbyAsGuest();
-		Do("Lobby ChangePet Pet#0", "Lobby CloseBalloonTutorial", "Lobby CloseWelcomeGift", "wait 1", "Lobby OpenMailbox");
-		Assert.Equal(PageType.Inbox, LobbyController.Instance.currentPage);
+		Do("Lobby ChangePet Pet#0", "Lobby CloseBalloonTutorial", "Lobby CloseWelcomeGift", "wait 1", "Lobby OpenPetPanel");
+		Assert.Equal(PageType.Pet, LobbyController.Instance.currentPage);
 		Do("key Escape", "wait 1");
 		Assert.Equal(PageType.Main, LobbyController.Instance.currentPage);
-		Assert.False(LobbyController.Instance.mailboxPanel.activeSelf);
+		Assert.False(LobbyController.Instance.petPanel.activeSelf);
 
 		Do("Lobby BackToTitle", "wait 2");
 		Assert.False(Engine.Quit);
