@@ -253,6 +253,10 @@ public static partial class GameHost
 		Park(offers.panel, credit.panel);
 		NewsController news = Add<NewsController>(root, "News");
 		Panels(news, news.gameObject, false, "newsPanel");
+		news.newsPF = Obj(prefabs, "NewsRow");
+		Add<UILabel>(news.newsPF, "text");
+		Add<UITexture>(news.newsPF, "picture");
+		news.newsGrid = Add<UIGrid>(news.newsPanel, "newsGrid");
 		SettingController setting = Add<SettingController>(root, "Setting");
 		Panels(setting, setting.gameObject, false, "settingPanel", "termPanel");
 		Common(root, true);

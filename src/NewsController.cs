@@ -1,5 +1,6 @@
-// The lobby's news page.
+// The lobby's news page: today's news from the backend, one row each.
 using UnityEngine;
+using System.Collections.Generic;
 
 public class NewsController : MonoBehaviour
 {
@@ -7,6 +8,8 @@ public class NewsController : MonoBehaviour
 	public static NewsController Instance { get { return instance; } }
 
 	public GameObject newsPanel;
+	public GameObject newsPF;
+	public UIGrid newsGrid;
 
 	void Awake()
 	{
@@ -18,6 +21,24 @@ public class NewsController : MonoBehaviour
 		LobbyController.Instance.currentPage = PageType.News;
 		newsPanel.SetActive(true);
 		UIAnimationController.Instance.ScaleInPopup(newsPanel);
+		CloudControl.Instance.GetNews(GetNewsCallback);
+	}
+
+	// A null list (the request failed) shows no rows.
+	private void GetNewsCallback(List<NewsData> newsDataList)
+	{
+		foreach (Transform row in newsGrid.transform)
+		{
+			Destroy(row.gameObject);
+		}
+		if (newsDataList == null) return;
+		foreach (NewsData news in newsDataList)
+		{
+			GameObject row = NGUITools.AddChild(newsGrid.gameObject, newsPF);
+			row.GetComponentInChildren<UILabel>().text = news.text;
+			row.GetComponentInChildren<UITexture>().mainTexture = news.texture2D;
+		}
+		newsGrid.repositionNow = true;
 	}
 
 	public void CloseNews()

@@ -247,6 +247,7 @@ public class LobbyTests : GameTest
 			Assert.Equal(PageType.Main, Lobby.currentPage);
 		}
 		Assert.False(Shown("settingPanel"));
+		Assert.Equal("can't read the line: Cloud GetNews x", Do("Cloud GetNews x"));
 	}
 
 	[Theory]

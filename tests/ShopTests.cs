@@ -515,16 +515,15 @@ public class ShopTests : GameTest
 	[InlineData("2026-12-31T12:00:00Z", "Winter festival: double coins all December!")]
 	[InlineData("2026-11-30T12:00:00Z", "November cup is over.")]
 	[InlineData("2027-01-01T12:00:00Z", null)]
-	public void GetNewsAnswersTheNewsOnAndDatedForToday(string today, string text)
+	public void NewsPageShowsTheNewsOnAndDatedForToday(string today, string text)
 	{
 		At(DateTime.Parse(today).ToUniversalTime(), () =>
 		{
-			Do("wait 1");
-			List<NewsData> news = null;
-			Engine.Call(() => CloudControl.Instance.GetNews(list => news = list));
-			Do("wait 0.2");
-			Assert.Equal(text == null ? new string[0] : new[] { text }, news.Select(n => n.text));
-			Assert.All(news, n => Assert.NotNull(n.texture2D));
+			ToLobbyAsGuest();
+			Do("News OpenNews", "wait 0.5");
+			Transform rows = Script<NewsController>().newsGrid.transform;
+			Assert.Equal(text == null ? new string[0] : new[] { text }, rows.Cast<Transform>().Select(r => r.GetComponentInChildren<UILabel>().text));
+			Assert.All(rows.Cast<Transform>(), r => Assert.NotNull(r.GetComponentInChildren<UITexture>().mainTexture));
 		});
 	}
 }
