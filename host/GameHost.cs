@@ -167,7 +167,7 @@ public static partial class GameHost
 		return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>The loaded scene, then every active label's text and sprite's name that is on screen.</summary>
+	/// <summary>The loaded scene, every active label's text and sprite's name that is on screen, then every sound playing.</summary>
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder("scene " + Application.loadedLevelName);
@@ -182,6 +182,14 @@ public static partial class GameHost
 				if (!sprite.enabled || sprite.alpha <= 0 || string.IsNullOrEmpty(sprite.spriteName)) continue;
 				UIButton button = go.GetComponent<UIButton>();
 				sb.Append("\n" + PathOf(go) + " [" + sprite.spriteName + "]" + (button != null && !button.isEnabled ? " (off)" : ""));
+			}
+		}
+		foreach (AudioSource audio in Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<AudioSource>()))
+		{
+			if (audio.enabled && audio.isPlaying)
+			{
+				sb.Append("\n" + PathOf(audio.gameObject) + " plays " + audio.clip.name + " volume "
+					+ audio.volume.ToString(CultureInfo.InvariantCulture) + (audio.loop ? " loop" : ""));
 			}
 		}
 		return sb.ToString();

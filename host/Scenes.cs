@@ -35,7 +35,7 @@ public static partial class GameHost
 
 	private static AudioClip Clip(string name)
 	{
-		return AudioClip.Create(name, 1, 1, 44100, false);
+		return AudioClip.Create(name, 44100, 1, 44100, false);   // a blank second
 	}
 
 	private static T Config<T>() where T : class
@@ -62,6 +62,7 @@ public static partial class GameHost
 			sound.sfxData = Fill(new SfxData(), go);
 			sound.sfxData.rightCardList = Many(3, i => Clip("rightCard" + (i + 1)));
 			Fill(sound);
+			sound.bgmSound.loop = true;
 		});
 		Object.DontDestroyOnLoad(managers);
 	}

@@ -527,7 +527,7 @@ public class GamePlayTests : GameTest, IDisposable
 		Assert.Equal(("bgmMenu", true), (Sound.bgmSound.clip.name, Sound.bgmSound.isPlaying));
 		Sound.ChangeBGMVolume(0.4f);
 		Restart();
-		Assert.Equal(0.4f, Sound.bgmSound.volume);
+		Assert.Contains("Managers/bgmSound plays bgmMenu volume 0.4 loop", GameHost.Show());
 	}
 
 	[Fact]
@@ -535,7 +535,10 @@ public class GamePlayTests : GameTest, IDisposable
 	{
 		Play(facebook: true);
 		Profile.Exp = 369;
-		Do("Result ShowResult 10000", "Result ShareLevelup");
+		Do("Result ShowResult 10000", "net off", "Result ShareLevelup", "net on");
+		Assert.DoesNotContain("Facebook feed", log.ToString());
+		Do("Result ShareLevelup");
+		Assert.Contains("Facebook feed to 10001: \"Level up!\" \"Can you catch up?\" \"Sam has reached level 5 in NorriLix!\"", log.ToString());
 		Dictionary<string, object> post = FacebookService.Feeds.Last();
 		Assert.Equal(("10001", "Sam has reached level 5 in NorriLix!"), ((string)post["to"], (string)post["description"]));
 		Do("Result CloseLevelupPanel", "Result ShareOvertake");

@@ -83,6 +83,7 @@ namespace Facebook
 			List<string> _to = to != null ? to.ToList() : friends.Select(f => (string)f["id"]).ToList();
 			string _id = (nextId++).ToString();
 			AppRequests.Add(new Dictionary<string, object> { { "request", _id }, { "to", _to }, { "message", message }, { "data", data }, { "title", title } });
+			Debug.Log("Facebook app request to " + string.Join(", ", _to) + ": \"" + title + "\" \"" + message + "\" (" + data + ")");
 			return Answer(new Dictionary<string, object> { { "request", _id }, { "to", _to } });
 		}
 
@@ -95,6 +96,7 @@ namespace Facebook
 			}
 			Feeds.Add(new Dictionary<string, object> { { "to", string.IsNullOrEmpty(to) ? user["id"] : to }, { "link", link }, { "name", name },
 				{ "caption", caption }, { "description", description }, { "picture", picture } });
+			Debug.Log("Facebook feed to " + Feeds.Last()["to"] + ": \"" + name + "\" \"" + caption + "\" \"" + description + "\"");
 			return Answer(new Dictionary<string, object> { { "id", user["id"] + "_" + nextId++ } });
 		}
 

@@ -155,7 +155,7 @@ namespace UnityEngine
 		{
 			string ext = Path.GetExtension(file).ToLowerInvariant(), name = Path.GetFileNameWithoutExtension(file);
 			if (textFiles.Contains(ext)) return new TextAsset { name = name, text = System.IO.File.ReadAllText(file) };
-			if (audioFiles.Contains(ext)) return new AudioClip { name = name };
+			if (audioFiles.Contains(ext)) return new AudioClip { name = name, length = 1 };   // the blank placeholders last a second
 			return null;
 		}
 	}
@@ -173,7 +173,8 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name }; }
+		public float length { get; internal set; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name, length = (float)lengthSamples / frequency }; }
 	}
 
 	public class AudioSource : Behaviour
@@ -181,9 +182,12 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, mute;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		private bool playing;
+		private double playedAt;
+		// a clip that does not loop ends after its length
+		public bool isPlaying { get { return playing && (loop || Engine.realTime - playedAt < clip.length); } }
+		public void Play() { playing = clip != null; playedAt = Engine.realTime; }
+		public void Stop() { playing = false; }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
