@@ -1,5 +1,6 @@
 // Stand-in for the Facebook Graph service: the user, friends and pending requests of stubs/facebook.json,
-// sign-in without a dialog, recorded feeds and app requests, and profile pictures on WWW host "graph.facebook.example".
+// sign-in without a dialog, feeds and app requests recorded and printed a line each, and profile pictures on
+// WWW host "graph.facebook.example".
 using System;
 using System.Collections.Generic;
 using System.IO;
