@@ -31,6 +31,33 @@ public static partial class GameHost
 		{ "ResultController.CloseOvertake", new[] { "overtakePanel" } },
 		{ "ResultController.ShareOvertake", new[] { "overtakePanel" } },
 		{ "MailControl.GetItem", new[] { "getButton" } },
+		{ "LostConnectPanelControl.ClosePopup", new[] { "popupGObj" } },
+		{ "LobbyController.CloseTopOfTheWeek", new[] { "topOfTheWeekPanel" } },
+		{ "LobbyController.CloseBoosterPanel", new[] { "boostItemPanel" } },
+		{ "LobbyController.ClosePetPanel", new[] { "petPanel" } },
+		{ "LobbyController.CloseMailbox", new[] { "mailboxPanel" } },
+		{ "LobbyController.ClosePopupAndSelectItem", new[] { "notEnoughHeartPopupPanel" } },
+		{ "LobbyController.ClosePopupAndShowBuyHeart", new[] { "notEnoughHeartPopupPanel" } },
+		{ "LobbyController.CloseBalloonTutorial", new[] { "balloonTutorPanel" } },
+		{ "LobbyController.CloseWelcomeGift", new[] { "welcomeGiftPanel" } },
+		{ "GotCreditPopupManager.Close", new[] { "panel" } },
+		{ "OfferwallUIManager.Close", new[] { "panel" } },
+		{ "HeartController.ClosePurchaseHeart", new[] { "purchaseHeartPanel" } },
+		{ "IAPController.CloseIAPByRuby", new[] { "buyByRubyPanel" } },
+		{ "IAPController.CloseBBRSuccess", new[] { "bbrSuccessPanel" } },
+		{ "NewsController.CloseNews", new[] { "newsPanel" } },
+		{ "SettingController.CloseSetting", new[] { "settingPanel" } },
+		{ "SettingController.CloseTerm", new[] { "termPanel" } },
+		{ "TitleController.CloseRootPanel", new[] { "rootPanel" } },
+		{ "TopController.CloseDiamondShop", new[] { "diamondShopPanel" } },
+		{ "TopController.CloseMoneyShop", new[] { "moneyShopPanel" } },
+		{ "TopController.ClosePopup", new[] { "popupPanel" } },
+		{ "TutorialController.CloseTutorial", new[] { "tutorialPanel" } },
+		{ "VIPUIController.HideVIPPanel", new[] { "vipPanel" } },
+		{ "VIPUIController.HideVIPStore", new[] { "buyByCreditPanel" } },
+		{ "VIPUIController.CloseTopupPopup", new[] { "topupPanel" } },
+		{ "VIPUIController.CloseTopupSMS", new[] { "addTelPanel" } },
+		{ "VIPUIController.CloseTelSuccessPanel", new[] { "telSuccessPanel" } },
 	};
 
 	private static AudioClip Clip(string name)
@@ -247,6 +274,7 @@ public static partial class GameHost
 		Move(tutorial.tutorialPanel, tutorial.textLB, tutorial.picSpr, tutorial.nextBT, tutorial.prevBT);
 		OfferwallUIManager offers = Add<OfferwallUIManager>(root, "Offerwall");
 		offers.offerwallPF = Fill(Add<OfferwallInfoScript>(prefabs, "Offer")).gameObject;
+		Button(offers.offerwallPF);
 		Fill(offers);
 		Move(offers.panel, offers.grid, offers.scrollView);
 		GotCreditPopupManager credit = Fill(Add<GotCreditPopupManager>(root, "GotCredit"));

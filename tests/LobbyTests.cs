@@ -71,14 +71,28 @@ public class LobbyTests : GameTest
 	{
 		ToLobbyAsGuest();
 
-		Assert.Equal("freecoinBT is off\nmailBT is off\ninviteBT is off\nvipBT is off",
-			Do("Offerwall Open", "Lobby OpenMailbox", "Lobby InviteFriend", "VIP ShowVIPPanel"));
+		Assert.Equal("freecoinBT is off\nOffer(Clone) is off\nmailBT is off\ninviteBT is off\nvipBT is off",
+			Do("Offerwall Open", "Offer#0 OpenUrl", "Lobby OpenMailbox", "Lobby InviteFriend", "VIP ShowVIPPanel"));
 		Assert.False(Lobby.missionPanel.activeSelf);
 		Assert.True(Shown("privateBaceToTitleBT"));
 		Assert.Equal(new[] { "1 Guest  0" }, Board(Lobby.topFriendGrid));
 		Assert.Equal(1, Lobby.topWorldGrid.transform.childCount);
 		Assert.DoesNotContain("GetDailyReward", log.ToString());
 		Assert.False(Lobby.loadingPanel.activeSelf);
+	}
+
+	[Fact]
+	public void CloseTapsNeedTheirPanelShowing()
+	{
+		ToLobbyAsFacebook();
+		Do("GotCredit Close", "wait 1");
+		Assert.Equal("topOfTheWeekPanel is off\npanel is off\nlostConnectPopup is off",
+			Do("Lobby CloseTopOfTheWeek", "GotCredit Close", "LostConnect ClosePopup"));
+		Assert.Equal("Lobby", Scene);
+
+		Do("News OpenNews", "wait 1");
+		Assert.Equal("", Do("News CloseNews", "wait 1"));
+		Assert.Equal("newsPanel is off", Do("News CloseNews"));
 	}
 
 	[Fact]

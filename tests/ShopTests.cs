@@ -480,7 +480,7 @@ public class ShopTests : GameTest
 	[Fact]
 	public void OfferwallListsActiveOffersAndOpensThemWithANewClickId()
 	{
-		ToLobbyWithPet();
+		ToLobbyWithPet(true);
 		Do("Offerwall Open", "wait 0.2");
 		OfferwallInfoScript[] offers = Engine.Objects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<OfferwallInfoScript>()).Where(o => o != null).ToArray();
 		Assert.Equal(new[] { "Install Puzzle Quest Get 300 Coins.", "Watch a video Get 50 Coins." }, offers.Select(o => o.nameLB.text + " " + o.creditLB.text));
