@@ -47,6 +47,10 @@ public static partial class GameHost
 		{
 			return "can't read the line: " + line;
 		}
+		finally
+		{
+			Parse.ParseServer.KeepClock();
+		}
 	}
 
 	private static string Run(string[] words)
@@ -59,8 +63,9 @@ public static partial class GameHost
 				return null;
 			case "show":
 				return Show();
-			case "wait":
-				Engine.Run(words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : Step);
+			case "wait":   // a wait over an hour (a phone left lying) runs a frame a second
+				float seconds = words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : Step;
+				Engine.Run(seconds, seconds > 3600 ? 1f : Step);
 				return null;
 			case "key":
 				Engine.Press((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));

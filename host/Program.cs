@@ -19,6 +19,7 @@ public static class Program
 		if (data == null) data = string.IsNullOrEmpty(local) ? "save" : Path.Combine(local, "NorriLixCardGame");
 		if (server == null) server = string.IsNullOrEmpty(local) ? "NorriLixServer" : Path.Combine(local, "NorriLixServer");
 
+		Parse.ParseServer.Now = Parse.ParseServer.GameClock;   // the server's time moves with `wait`
 		GameHost.Start(data, rooted, server);
 		string line;
 		while (!Engine.Quit && (line = Console.ReadLine()) != null)

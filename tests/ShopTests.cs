@@ -200,6 +200,17 @@ public class ShopTests : GameTest
 		Assert.Equal(5, Hearts());
 	}
 
+	[Fact]
+	public void ServerClockFollowsWaitAndTheNextStartGoesOnFromIt()
+	{
+		ParseServer.Now = ParseServer.GameClock;   // as the start runs it
+		ToLobbyWithHearts(3, 60);
+		Do("wait 300");
+		Restart();
+		Do("Title StartGameFromGuest", "wait 3");
+		Assert.Matches(@"^0[34]:\d\d$", HeartController.Instance.timeLabel.text);
+	}
+
 	[Theory]
 	[InlineData(9, 2)]
 	[InlineData(25, 4)]
