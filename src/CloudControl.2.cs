@@ -325,7 +325,8 @@ public class CloudVIPControl : MonoBehaviour
 		{
 			yield return null;
 		}
-		ParseObject parseObject = _task.Result;
+		// No App row (the query faults) shows the phone-number route.
+		ParseObject parseObject = _task.IsFaulted ? null : _task.Result;
 
 		if (parseObject != null)
 		{

@@ -121,7 +121,7 @@ public class CloudControl : MonoBehaviour {
         {
             nextSessionTimeSpan = nextSessionTimeSpan.Subtract(new TimeSpan(0, 0, (int)nextSessionTime));
             nextSessionTime -= (int)nextSessionTime;
-            if (nextSessionTimeSpan == TimeSpan.Zero)
+            if (nextSessionTimeSpan <= TimeSpan.Zero)
             {
                 nextSessionTimeSpan = new TimeSpan(7, 0, 0, 0);
                 currentSession++;
@@ -148,7 +148,8 @@ public class CloudControl : MonoBehaviour {
         });
         while (!timeStampTask.IsCompleted)
             yield return null;
-        timeStamp = int.Parse(_timeStampStr);
+        if (_timeStampStr != string.Empty)
+            timeStamp = int.Parse(_timeStampStr);
     }
 
     #region Get Session
@@ -528,10 +529,10 @@ public class CloudControl : MonoBehaviour {
 
 			IEnumerable<ParseObject > infoParseList = null;
 			var infoTask = infoQuery.FindAsync().ContinueWith(t => {
-				if (t.IsCompleted) {
-					infoParseList = t.Result;
-				} else if (t.IsFaulted) {
+				if (t.IsFaulted) {
 					Debug.Log (actionID + "Error Find Playerprofile: " + t.Exception.ToString());
+				} else if (t.IsCompleted) {
+					infoParseList = t.Result;
 				}
 			});
 			while(!infoTask.IsCompleted)
@@ -542,7 +543,7 @@ public class CloudControl : MonoBehaviour {
 				int _cnt = 0;
 				foreach (ParseObject infoParseObj in infoParseList) {
 					string _uid = infoParseObj.Get<string>("uid");
-					if(!idToUserDic.ContainsKey(_uid)){
+					if(!idToUserDic.ContainsKey(_uid) || !infoParseObj.ContainsKey("PlayerProfile")){
 						continue;
 					}
 					
@@ -572,13 +573,13 @@ public class CloudControl : MonoBehaviour {
             IEnumerable<ParseObject> vipParseList = null;
             infoTask = infoQuery.FindAsync().ContinueWith(t =>
             {
-                if (t.IsCompleted)
-                {
-                    vipParseList = t.Result;
-                }
-                else if (t.IsFaulted)
+                if (t.IsFaulted)
                 {
                     Debug.Log(actionID + "Error Find Playerprofile: " + t.Exception.ToString());
+                }
+                else if (t.IsCompleted)
+                {
+                    vipParseList = t.Result;
                 }
             });
             while (!infoTask.IsCompleted)
@@ -699,13 +700,13 @@ public class CloudControl : MonoBehaviour {
         ParseQuery<ParseObject> query = ParseObject.GetQuery("News").OrderBy("priority");
         var task = query.FindAsync().ContinueWith(t =>
         {
-            if (t.IsCompleted)
-            {
-                parseObjectList = t.Result;
-            }
-            else if (t.IsFaulted)
+            if (t.IsFaulted)
             {
                 Debug.Log("GetNew Err: " + t.Exception.ToString());
+            }
+            else if (t.IsCompleted)
+            {
+                parseObjectList = t.Result;
             }
         });
         while (!task.IsCompleted)
@@ -804,6 +805,9 @@ public class CloudControl : MonoBehaviour {
         }
 		if (parseScoreList != null) {
 			foreach (ParseObject parseScoreObject in parseScoreList) {
+				if (idList.Contains(parseScoreObject.Get<string>("uid"))) {
+					continue;
+				}
 				var userScoreInfo = new UserInfo();
 				userScoreInfo.id = parseScoreObject.Get<string>("uid");
 				userScoreInfo.score = parseScoreObject.Get<int>("score");
@@ -836,7 +840,7 @@ public class CloudControl : MonoBehaviour {
 			if (infoParseList != null) {
 				foreach (ParseObject infoParseObj in infoParseList) {
 					string _uid = infoParseObj.Get<string>("uid");
-					if(!idToUserDic.ContainsKey(_uid)){
+					if(!idToUserDic.ContainsKey(_uid) || !infoParseObj.ContainsKey("PlayerProfile")){
 						continue;
 					}
 					

@@ -83,7 +83,16 @@ public class CreditManager : MonoBehaviour
 				_cnt += _parseObject.Get<int>("credit");
 				_parseObject["acceptStatus"] = "Y";
 			}
-			parseObjectList.SaveAllAsync();
+			var _saveTask = parseObjectList.SaveAllAsync();
+			while (!_saveTask.IsCompleted)
+			{
+				yield return null;
+			}
+			if (_saveTask.IsFaulted)
+			{
+				callback(false, 0);
+				yield break;
+			}
 			
 			callback(true, _cnt);
 			yield break;
@@ -142,8 +151,11 @@ public class CreditManager : MonoBehaviour
 					_data.credit = _parseObject.Get<int>("credit");
 					_data.url = _parseObject.Get<string>("url");
 
-					ParseFile imageFile = _parseObject.Get<ParseFile>("image");
-					CloudControl.Instance.GetPicture(imageFile.Url.AbsoluteUri, _data.SetPicture);
+					if (_parseObject.ContainsKey("image"))
+					{
+						ParseFile imageFile = _parseObject.Get<ParseFile>("image");
+						CloudControl.Instance.GetPicture(imageFile.Url.AbsoluteUri, _data.SetPicture);
+					}
 
 					offerwallDataList.Add(_data);
 				}

@@ -67,6 +67,18 @@ public class LobbyTests : GameTest
 	}
 
 	[Fact]
+	public void LobbyLoadsWithoutTheAppRowAndWithAFriendsHeartOnlySave()
+	{
+		ParseServer.Rows("App").Clear();
+		AddRow("Save", "uid", "10004", "network", "Facebook", "HeartUpdate", 0);
+		ToLobbyAsFacebook();
+
+		Assert.False(Lobby.loadingPanel.activeSelf);
+		Assert.Equal(new[] { "1 Ann Lee 12400", "2 Bob Kay 8600 vip", "3 Sam Stand 0", "4 Cat Moe 0" }, Board(Lobby.topFriendGrid));
+		Assert.Contains("CheckShowTelBT: True", log.ToString());
+	}
+
+	[Fact]
 	public void GuestLobbySwitchesOffFacebookParts()
 	{
 		ToLobbyAsGuest();
@@ -123,6 +135,7 @@ public class LobbyTests : GameTest
 			AddRow("Score", "uid", "2000" + i, "network", "Facebook", "first_name", names[i].Split()[0], "last_name", names[i].Split()[1],
 				"score", scores[i], "Session", Week(1));
 		}
+		AddRow("Save", "uid", "20000", "network", "Facebook", "HeartUpdate", 0);
 		ToLobbyAsFacebook();
 
 		Assert.True(Lobby.topOfTheWeekPanel.activeSelf);

@@ -134,6 +134,7 @@ public class StartTests : GameTest
 		Do(line);
 		Assert.Equal(0, CloudControl.Instance.TimeStamp);
 		Assert.Equal(default(System.DateTime), MissionController.Instance.DateTime);
+		Assert.True(CloudControl.Instance.NextSessionTimeSpan > System.TimeSpan.Zero);
 
 		Do("net on", line);
 		Assert.True(CloudControl.Instance.TimeStamp > 0);
