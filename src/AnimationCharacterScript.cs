@@ -21,8 +21,8 @@ public class AnimationCharacterScript : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Looping must stay off, or isPlaying never turns false and Update can never count rounds.
-		happy.loop = false;
-		frighten.loop = false;
+		if(happy != null) happy.loop = false;
+		if(frighten != null) frighten.loop = false;
 	}
 	
 	// Update is called once per frame
@@ -70,9 +70,9 @@ public class AnimationCharacterScript : MonoBehaviour {
 	
 	public void SetTenSec() {
 		isTenSec = true;
-		// Only a character that has shown nothing yet switches at once; a running mood keeps going
-		// and settles into WORRY through SetToIdle.
-		if(currentType == CharacterAnimationType.NONE) {
+		// Only a resting character (nothing shown yet, or idle) switches at once; a running mood
+		// keeps going and settles into WORRY through SetToIdle.
+		if(currentType == CharacterAnimationType.NONE || currentType == CharacterAnimationType.IDLE) {
 			ChangeAnimation(CharacterAnimationType.WORRY);
 		}
 	}

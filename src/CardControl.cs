@@ -907,14 +907,18 @@ public class CardControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Only pending CloseCard and MustCloseCard calls are cancelled; a pending
-    /// ShowAnimBeforeCloseCard still fires and schedules MustCloseCard again.
+    /// Pending CloseCard, ShowAnimBeforeCloseCard and MustCloseCard calls are cancelled.
     /// </summary>
     public void CancelCloseCard()
     {
         if (IsInvoking("CloseCard"))
         {
             CancelInvoke("CloseCard");
+        }
+
+        if (IsInvoking("ShowAnimBeforeCloseCard"))
+        {
+            CancelInvoke("ShowAnimBeforeCloseCard");
         }
 
         if (IsInvoking("MustCloseCard"))

@@ -38,7 +38,7 @@ public class FlashAnimation : MonoBehaviour
 		flashPanel.alpha = 0f;
 		flashPanelObj.SetActive(true);
 
-		StartCoroutine(FlashAnimate());
+		StartCoroutine("FlashAnimate");
 	}
 
 	public void CloseFlash()

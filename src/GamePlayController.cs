@@ -888,7 +888,7 @@ public class GamePlayController : MonoBehaviour
         else
         {
             skillTutorPanel.SetActive(true);
-            power = maxPower;
+            power = maxPower - 1;
             SetPower();
         }
     }

@@ -433,8 +433,8 @@ public class LobbyController : MonoBehaviour {
 
 					if (task.Exception != null) {
 						foreach (var e in task.Exception.InnerExceptions) {
-							ParseException parseException = (ParseException)e;
-							Debug.Log("Parse CloudCallStr Error:  " + parseException.Message + ",  " + parseException.Code);
+							ParseException parseException = e as ParseException;
+							Debug.Log("Parse CloudCallStr Error:  " + e.Message + (parseException != null ? ",  " + parseException.Code : ""));
 						}
 					}
 				}
@@ -777,7 +777,7 @@ public class LobbyController : MonoBehaviour {
 			{
 				SoundController.Instance.PlayAnimalSFX(btScript.CharacterData.id + "_skill");
 			}
-			petShowBT.spriteName = btScript.CharacterData.id;
+			petShowBT.spriteName = btScript.CharacterData.cardSpriteName;
 			// VIP mode keeps its own current pet, separate from the normal one.
 			if (VIPManager.Instance.IsVIPMode)
 			{

@@ -38,8 +38,9 @@ public class MiniCardAnimationControl : MonoBehaviour
         // mainCard at the end.
         transform.parent = GamePlayController.Instance.miniCardPanel.transform;
         transform.localScale = Vector3.one * 0.5f;
-        cardSpr.alpha = 1.0f;
-        bgSpr.alpha = 1.0f;
+        // A zero-time tween sets the alpha and stops the last flight's fades.
+        TweenAlpha.Begin(cardSpr.gameObject, 0f, 1.0f);
+        TweenAlpha.Begin(bgSpr.gameObject, 0f, 1.0f);
 
         cardSpr.spriteName = cardSprName;
         cardSpr.MakePixelPerfect();

@@ -145,8 +145,9 @@ public class MissionController : MonoBehaviour {
 	
 	private void SetDailyMission(){
 		
-		// Private-network players never get a new daily mission.
-		if(NorriLix.Social.Network == NorriLix.Social.SocialNetwork.Private) return;
+		// Private-network players never get a new daily mission; nor does anyone while the backend has
+		// given none.
+		if(NorriLix.Social.Network == NorriLix.Social.SocialNetwork.Private || dailyMissionList.Count == 0) return;
 		
 		missionProfile.DailyProcessTarget = 0;
 		
@@ -336,12 +337,12 @@ public class MissionController : MonoBehaviour {
 		string _timeStr = string.Empty;
 		var timeTask = ParseCloud.CallFunctionAsync<string>("getTime", new Dictionary<string, object>()).ContinueWith(t => {
 			
-			if(t.IsFaulted || t.IsCanceled) {
+			if(t.IsFaulted) {
 				foreach(Exception ex in t.Exception.InnerExceptions) {
 					ParseException pe = ex as ParseException;
-					Debug.Log ("Parse CloudCallStr Error:  " + pe.Message + ",  " + pe.Code);
+					Debug.Log ("Parse CloudCallStr Error:  " + ex.Message + (pe != null ? ",  " + pe.Code : ""));
 				}
-			} else if(t.IsCompleted) {
+			} else if(!t.IsCanceled) {
 				_timeStr = t.Result;
 			}
 		});
@@ -352,6 +353,8 @@ public class MissionController : MonoBehaviour {
 		}
 		
 		Debug.Log("TimeStr: " + _timeStr);
+		// A failed call leaves no time, and nothing is set until LoadAll runs again.
+		if(_timeStr == string.Empty) yield break;
 		// The server string is split on spaces, with parts 1 to 4 taken as month name, day, year
 		// and time; any other layout throws while parsing.
 		string[] _timeArr = _timeStr.Split(' ');

@@ -345,11 +345,13 @@ public class ResultController : MonoBehaviour
 
     /// <summary>
     /// Returns the first friend in TopFriend order whose score was above the player's stored score
-    /// and is now below totalScore. The player's own entry is skipped.
+    /// and is now below totalScore. The player's own entry is skipped; a player not on the board
+    /// overtakes no one.
     /// </summary>
     private UserInfo GetPlayerOvertake()
     {
         UserInfo myInfo = GetMyUserInfo();
+        if (myInfo == null) return null;
         Debug.Log("myInfo"+ myInfo.score + " myWeeklyHigh: " + CloudControl.Instance.WeeklyHighScore);
         foreach (UserInfo userInfo in CloudControl.Instance.TopFriend)
         {

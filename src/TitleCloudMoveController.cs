@@ -45,12 +45,12 @@ public class TitleCloudMoveController : MonoBehaviour {
             screen2.transform.localPosition += Vector3.right * speed;
             if (screen1.transform.localPosition.x > screenDestroyPoint.localPosition.x)
             {
-                // Vector3.left times (x + 768) puts the strip at x = -(other x + 768).
-                screen1.transform.localPosition = Vector3.left * (screen2.transform.localPosition.x + 768);
+                // Only x is kept, as above; screen2 at x 2 puts screen1 at -766.
+                screen1.transform.localPosition = Vector3.right * (screen2.transform.localPosition.x - 768);
             }
             else if (screen2.transform.localPosition.x > screenDestroyPoint.localPosition.x)
             {
-                screen2.transform.localPosition = Vector3.left * (screen1.transform.localPosition.x + 768);
+                screen2.transform.localPosition = Vector3.right * (screen1.transform.localPosition.x - 768);
             }
         }
     }

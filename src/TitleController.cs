@@ -181,13 +181,14 @@ public class TitleController : MonoBehaviour
         }
         else
         {
+            blockPanel.SetActive(false);
             if (!CloudControl.IsConnectingInternet)
             {
                 isInternetConnect = false;
                 LostConnectPanelControl.Instance.OpenPopup();
                 return;
             }
-                    
+            LostConnectPanelControl.Instance.OpenPopup();
         }
     }
 

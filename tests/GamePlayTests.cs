@@ -306,6 +306,7 @@ public class GamePlayTests : GameTest, IDisposable
 		Assert.True(Until(() => Game.timeLB.text == "9"));
 		Assert.True(Sound.foregroundSoud.isPlaying);
 		Assert.Equal("cat_worry", Sound.lastTenSecAnimalSound.clip.name);
+		Assert.True(Obj("Character").GetComponentInChildren<AnimationCharacterScript>().worry.gameObject.activeSelf);
 		Assert.True(FlashAnimation.Instance.flashPanelObj.activeSelf);
 		CardControl held = Cards[0];
 		Tap(held);
@@ -438,6 +439,18 @@ public class GamePlayTests : GameTest, IDisposable
 		Assert.Equal(Math.Max(weekly, score), ParseServer.Rows("Score").Single(r => (string)r["uid"] == "10001").Get<int>("score"));
 	}
 
+	// A player cut off a full friend board overtakes no one, and the round is still saved and submitted.
+	[Fact]
+	public void ResultForAPlayerOffTheFriendBoard()
+	{
+		Do("wait 0.1");
+		CloudControl.Instance.limitTopFriend = 3;
+		Play(facebook: true);
+		Do("Result ShowResult 100");
+		Assert.True(Shown(Result.resultPanel));
+		Assert.Equal((1, 100), (Profile.Exp, ParseServer.Rows("Score").Single(r => (string)r["uid"] == "10001").Get<int>("score")));
+	}
+
 	[Theory]
 	[InlineData(0, 1, 0, 20)]
 	[InlineData(19, 1, 19, 20)]
@@ -479,6 +492,17 @@ public class GamePlayTests : GameTest, IDisposable
 		Assert.Equal((kept ? 2 : 0, kept ? stamp - age : stamp), (Missions.DailyProcessTarget, Missions.DailyMission.MissionTime));
 		Assert.Equal(kept ? 3 : daily == "levelup" || daily == "overtake" ? 1 : 7, Missions.DailyMission.Target);
 		Assert.Equal((period, target), (Missions.PeriodMission.Condition, Missions.PeriodMission.Target));
+	}
+
+	// With no daily missions on the backend the expired one stays, and the period one is still set.
+	[Fact]
+	public void NoDailyMissionRowsKeepTheOldOneAndSetThePeriodOne()
+	{
+		long stamp = ServerTime("2026-12-01T00:00:00Z");
+		ParseServer.Rows("DailyMission").Clear();
+		Missions.DailyMission = new MissionData { Condition = "useskill", Target = 3, MissionTime = stamp - 90000 };
+		Do("wait 1");
+		Assert.Equal(("useskill", "scoretarget"), (Missions.DailyMission.Condition, Missions.PeriodMission.Condition));
 	}
 
 	[Theory]

@@ -48,6 +48,11 @@ public class StartTests : GameTest
 		Do("wait 4.1", "Term GoToTitle");
 		Assert.Equal("Title", Scene);
 		Assert.True(Shown("guestBT"));
+		Do("wait 20");   // each cloud strip has wrapped once and still joins its other strip
+		foreach (TitleCloudMoveController strip in Obj("Title").GetComponentsInChildren<TitleCloudMoveController>())
+		{
+			Assert.Equal(768f, Mathf.Abs(strip.screen1.transform.localPosition.x - strip.screen2.transform.localPosition.x));
+		}
 	}
 
 	[Fact]
