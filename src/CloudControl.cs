@@ -172,7 +172,6 @@ public class CloudControl : MonoBehaviour {
             }
         });
 
-        string _nextSessionTimeStr = string.Empty;
         Task timeTask = ParseCloud.CallFunctionAsync<string>("getTimeOutNextSession", param).ContinueWith(t =>
         {
             if (t.IsFaulted || t.IsCanceled)
@@ -185,9 +184,8 @@ public class CloudControl : MonoBehaviour {
             }
             else if (t.IsCompleted)
             {
-                _nextSessionTimeStr = t.Result;
                 // Whole seconds only: Update counts down a second at a time and starts a new week at exactly zero.
-                nextSessionTimeSpan = TimeSpan.FromSeconds(long.Parse(_nextSessionTimeStr) / 1000);
+                nextSessionTimeSpan = TimeSpan.FromSeconds(long.Parse(t.Result) / 1000);
                 Debug.Log("Day: " + nextSessionTimeSpan.Days + " Hour: " + nextSessionTimeSpan.Hours + " Minute: " + nextSessionTimeSpan.Minutes + " Seconds: " + nextSessionTimeSpan.Seconds);
             }
         });
@@ -882,20 +880,18 @@ public class CloudControl : MonoBehaviour {
 		}
 		string message = (string.IsNullOrEmpty(postObject.Description)) ? defaultObject.Description : postObject.Description;
 		string url = (string.IsNullOrEmpty(postObject.Link)) ? defaultObject.Link : postObject.Link;
-		string caption = (string.IsNullOrEmpty(postObject.Name)) ? defaultObject.Name : postObject.Name;
+		string linkName = (string.IsNullOrEmpty(postObject.Name)) ? defaultObject.Name : postObject.Name;
 		string picture = (string.IsNullOrEmpty(postObject.Picture)) ? defaultObject.Picture : postObject.Picture;
-		string caen = (string.IsNullOrEmpty(postObject.Caption)) ? defaultObject.Caption : postObject.Caption;
+		string caption = (string.IsNullOrEmpty(postObject.Caption)) ? defaultObject.Caption : postObject.Caption;
 			
 		message = message.Replace ("[NAME]", Social.FirstName);
 		
 		Debug.Log ("description = " + message);
 		Debug.Log ("link = " + url);
-		Debug.Log ("name = " + caption);
+		Debug.Log ("name = " + linkName);
 		Debug.Log ("picture = " + picture);
-		Debug.Log ("caption = " + caen);
-        var link = url;
-        FacebookDelegate _method = PostToFriendWallCallback;
-        FB.Feed(_friendUID, link, caption, caen, message, picture, string.Empty, string.Empty, string.Empty, string.Empty, null, _method);
+		Debug.Log ("caption = " + caption);
+        FB.Feed(_friendUID, url, linkName, caption, message, picture, string.Empty, string.Empty, string.Empty, string.Empty, null, PostToFriendWallCallback);
     }
 	
 	void PostToFriendWallCallback (FBResult result)

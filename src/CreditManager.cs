@@ -75,12 +75,12 @@ public class CreditManager : MonoBehaviour
 			parseObjectList = _task.Result;
 		}
 		
-		int _cnt = 0;
+		int _totalCredit = 0;
 		if (parseObjectList != null)
 		{
 			foreach (ParseObject _parseObject in parseObjectList)
 			{
-				_cnt += _parseObject.Get<int>("credit");
+				_totalCredit += _parseObject.Get<int>("credit");
 				_parseObject["acceptStatus"] = "Y";
 			}
 			var _saveTask = parseObjectList.SaveAllAsync();
@@ -94,7 +94,7 @@ public class CreditManager : MonoBehaviour
 				yield break;
 			}
 			
-			callback(true, _cnt);
+			callback(true, _totalCredit);
 			yield break;
 		}
 

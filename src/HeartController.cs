@@ -105,8 +105,8 @@ public class HeartController : MonoBehaviour {
 		lastTime = CloudControl.Instance.TimeStamp;
 		int sec = CloudControl.Instance.TimeStamp - CloudControl.Instance.LastHeartUpdated;
 		if(sec>settingConfig.MinuteToGetHeart*60){
-			int x = sec/(settingConfig.MinuteToGetHeart*60);
-			if(int.Parse(playerProfile.Heart)+x>=5){
+			int earnedHearts = sec/(settingConfig.MinuteToGetHeart*60);
+			if(int.Parse(playerProfile.Heart)+earnedHearts>=5){
 				playerProfile.Heart = 5+string.Empty;
 				if(!CloudControl.IsConnectingInternet){
 					LostConnectPanelControl.Instance.OpenPopup();
@@ -117,7 +117,7 @@ public class HeartController : MonoBehaviour {
 				CheckNeedShowTime();
 				return;
 			}else{
-				playerProfile.Heart = (int.Parse(playerProfile.Heart)+x)+string.Empty;
+				playerProfile.Heart = (int.Parse(playerProfile.Heart)+earnedHearts)+string.Empty;
 				if(!CloudControl.IsConnectingInternet){
 					LostConnectPanelControl.Instance.OpenPopup();
 					needShowTime = false;

@@ -92,12 +92,12 @@ public class IAPController : MonoBehaviour {
 		buyByRubyPanel.SetActive(true);
 	}
 	
-	public void SelectIAPRuby(BuyBySmsToggleInfoScript _co)
+	public void SelectIAPRuby(BuyBySmsToggleInfoScript _toggle)
 	{
 		if(currentToggle!=null){
 			currentToggle.UnSelected();
 		}
-		currentToggle = _co;
+		currentToggle = _toggle;
 	}
 	
 	public void CloseIAPByRuby()

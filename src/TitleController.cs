@@ -50,10 +50,10 @@ public class TitleController : MonoBehaviour
         // and reload settings and missions once.
         isInternetConnect = CloudControl.IsConnectingInternet;
 
-        AndroidJavaClass JavaClass = new AndroidJavaClass("th.co.dralano.norrilix.RootUtil");
+        AndroidJavaClass rootUtil = new AndroidJavaClass("th.co.dralano.norrilix.RootUtil");
         // On a rooted device all three entry buttons are disabled. CloseRootPanel only hides the
         // panel and does not enable them again.
-        bool result = (bool)JavaClass.CallStatic<bool>("isDeviceRooted");
+        bool result = rootUtil.CallStatic<bool>("isDeviceRooted");
         if (result)
         {
             playBT.isEnabled = false;

@@ -243,15 +243,15 @@ public class VIPUIController : MonoBehaviour {
 		topupPanel.transform.localPosition = Vector3.zero;
 		UIAnimationController.Instance.ScaleInPopup(topupPanel);
 		if(isSuccess) {
-			int time = 0;
+			int days = 0;
 			if( idToIAPInfoDic[id].iapItem.Title.Contains("7") ) {
-				time = 7;
+				days = 7;
 				
 			} else if( idToIAPInfoDic[id].iapItem.Title.Contains("30") ) {
-				time = 30;;
+				days = 30;
 			} 
 			
-			topupLB.text = topupStr.Replace("[x]", "" + time);
+			topupLB.text = topupStr.Replace("[x]", "" + days);
 		} else {
 			topupLB.text = _text;
 		}
