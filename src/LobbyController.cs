@@ -357,7 +357,7 @@ public class LobbyController : MonoBehaviour {
 	{
 		// Progress is a fraction of the daily invite limit. For example, 10 invites with a limit
 		// of 20 gives 0.5.
-		inviteProgressBar.value = playerProfile.inviteCnt * 1f/(settingConfig.MaxInviteFriendsPerDay*1f);
+		inviteProgressBar.value = playerProfile.inviteCnt * 1f/settingConfig.MaxInviteFriendsPerDay;
 		// One ruby is earned per 5 invites. Rubies already earned are hidden, so 12 invites hides
 		// the first two.
 		int ruby = playerProfile.inviteCnt/5;
@@ -424,9 +424,9 @@ public class LobbyController : MonoBehaviour {
 	void GetDailyReward()
 	{
 			Debug.Log("GetDailyReward");
-			var paramerters = new Dictionary<string, object>() { { "uid", Social.UserID } };
+			var parameters = new Dictionary<string, object>() { { "uid", Social.UserID } };
 			// The continuation may run off Unity's main thread. The result is only logged here.
-			ParseCloud.CallFunctionAsync<string>("getDailyReward", paramerters)
+			ParseCloud.CallFunctionAsync<string>("getDailyReward", parameters)
 				.ContinueWith(task => {
 				if (task.IsFaulted || task.IsCanceled) {
 					Debug.Log ("isFaulted: " + task.IsFaulted + " isCanceled: " + task.IsCanceled);
@@ -679,7 +679,7 @@ public class LobbyController : MonoBehaviour {
 				// The count is raised after the ruby math, which needs the old value.
 				playerProfile.inviteCnt += inviteAmount;
 				inviteProgressBar.value = 
-					playerProfile.inviteCnt * 1f/(settingConfig.MaxInviteFriendsPerDay*1f);
+					playerProfile.inviteCnt * 1f/settingConfig.MaxInviteFriendsPerDay;
 				Cloud.SaveProfile(null);
 			}
 		}
@@ -801,25 +801,25 @@ public class LobbyController : MonoBehaviour {
 
 	public void UnselectedPetBT()
 	{
-		foreach (CharacterInfoScript scrpit in characterList)
+		foreach (CharacterInfoScript script in characterList)
 		{
-			scrpit.UnSelected();
+			script.UnSelected();
 		}
 	}
 
 	void HideCost()
 	{
-		foreach (CharacterInfoScript scrpit in characterList)
+		foreach (CharacterInfoScript script in characterList)
 		{
-			scrpit.HideCost();
+			script.HideCost();
 		}
 	}
 
 	void ShowCost()
 	{
-		foreach (CharacterInfoScript scrpit in characterList)
+		foreach (CharacterInfoScript script in characterList)
 		{
-			scrpit.ShowCost();
+			script.ShowCost();
 		}
 	}
 
@@ -940,10 +940,10 @@ public class LobbyController : MonoBehaviour {
 
 	public void BackToTitle() {
 		TweenAlpha.Begin(blackSpr, 1f, 1f);
-		Invoke("GoToTile", 1.6f);
+		Invoke("GoToTitle", 1.6f);
 	}
 
-	void GoToTile()
+	void GoToTitle()
 	{
 		Application.LoadLevel("Title");
 	} 

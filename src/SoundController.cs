@@ -265,8 +265,7 @@ public class SoundController : MonoBehaviour {
 		// Ids containing "right" get a random suffix 1 to 3 (Range's upper bound is exclusive),
 		// e.g. "cat_right" becomes "cat_right_2".
 		if(id.Contains("right")){
-			int ran = Random.Range(1,4);
-			id+="_"+ran;
+			id+="_"+Random.Range(1,4);
 		}
 		if(idToAnimalVoiceDic.ContainsKey(id)){
 			sfxSound.clip = idToAnimalVoiceDic[id];

@@ -561,7 +561,7 @@ public class SpecialController : MonoBehaviour
         itemHint--;
         hintBT.isEnabled = false;
         GamePlayController.Instance.StartShowAllCard(GamePlayController.Instance.settingConfig.TimeHintItem);
-        Invoke("CheckHint", GamePlayController.Instance.settingConfig.TimeHintItem * 1f);
+        Invoke("CheckHint", GamePlayController.Instance.settingConfig.TimeHintItem);
     }
 
     /// <summary>

@@ -70,8 +70,8 @@ public class TopController : MonoBehaviour
         nextExp = levelConfig.GetNextExp(playerProfile.Exp);
         // Fraction of the current level reached. For example, currentExp 30 of nextExp 120 gives
         // 0.25 and the label "25%". nextExp must not be zero.
-        levelProgressBar.value = currentExp * 1f / (nextExp * 1f);
-        expPercentLB.text = Mathf.Floor(currentExp * 1f / (nextExp * 1f) * 100) + "%";
+        levelProgressBar.value = currentExp * 1f / nextExp;
+        expPercentLB.text = Mathf.Floor(currentExp * 1f / nextExp * 100) + "%";
         
         levelLB.text = string.Empty + levelConfig.GetDataByExp(playerProfile.Exp).level;
         
@@ -84,12 +84,12 @@ public class TopController : MonoBehaviour
         // The cost is negated and passed on as a string, so "50" becomes "-50".
         StartCoroutine(MoneyTween(-int.Parse(cost) + string.Empty));
     }
-    public void AddMoney(string cost)
+    public void AddMoney(string amount)
     {
-        StartCoroutine(MoneyTween(cost));
+        StartCoroutine(MoneyTween(amount));
     }
     
-    private IEnumerator MoneyTween(string cost)
+    private IEnumerator MoneyTween(string amount)
     {
         // Fetched here as well, in case a purchase runs before Start has set the profile.
         if (playerProfile == null)
@@ -97,10 +97,9 @@ public class TopController : MonoBehaviour
             playerProfile = NorriLix.Local.GetProfile(typeof(NorriLix.PlayerProfile)) as NorriLix.PlayerProfile;
         }
         // The label counts from the old value to the new one over 0.2 s.
-        TweenValue tweenMoney = TweenValue.Begin(tweenMoneyObj, 0.2f, int.Parse(playerProfile.Money), (int.Parse(playerProfile.Money)) + (int.Parse(cost)));
+        TweenValue tweenMoney = TweenValue.Begin(tweenMoneyObj, 0.2f, int.Parse(playerProfile.Money), (int.Parse(playerProfile.Money)) + (int.Parse(amount)));
         // The profile is written at once; only the label lags behind the tween.
-        int _money = int.Parse(playerProfile.Money) + int.Parse(cost);
-        playerProfile.Money = _money + string.Empty;
+        playerProfile.Money = int.Parse(playerProfile.Money) + int.Parse(amount) + string.Empty;
 
         while (!tweenMoney.IsFinished)
         {
@@ -111,24 +110,23 @@ public class TopController : MonoBehaviour
         moneyLB.text = playerProfile.Money;
     }
 
-    public void AddDiamond(string cost)
+    public void AddDiamond(string amount)
     {
-        StartCoroutine(DiamondTween(cost));
+        StartCoroutine(DiamondTween(amount));
     }
     public void RemoveDiamond(string cost)
     {
         StartCoroutine(DiamondTween(-int.Parse(cost) + string.Empty));
     }
     
-    private IEnumerator DiamondTween(string cost)
+    private IEnumerator DiamondTween(string amount)
     {
         if (playerProfile == null)
         {
             playerProfile = NorriLix.Local.GetProfile(typeof(NorriLix.PlayerProfile)) as NorriLix.PlayerProfile;
         }
-        TweenValue tweenDiamond = TweenValue.Begin(tweenDiamondObj, 0.2f, int.Parse(playerProfile.Diamond), (int.Parse(playerProfile.Diamond)) + (int.Parse(cost)));
-        int _diamond = int.Parse(playerProfile.Diamond) + int.Parse(cost);
-        playerProfile.Diamond = _diamond + string.Empty;
+        TweenValue tweenDiamond = TweenValue.Begin(tweenDiamondObj, 0.2f, int.Parse(playerProfile.Diamond), (int.Parse(playerProfile.Diamond)) + (int.Parse(amount)));
+        playerProfile.Diamond = int.Parse(playerProfile.Diamond) + int.Parse(amount) + string.Empty;
 
         while (!tweenDiamond.IsFinished)
         {

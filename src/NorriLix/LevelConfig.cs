@@ -20,12 +20,12 @@ namespace NorriLix
 				return levelDataList[0];
 			}
 
-			int _level = 0;
+			int _acc = 0;
 			for (int i = 0; i < levelDataList.Count; i++)
 			{
-				_level += levelDataList[i].exp;
+				_acc += levelDataList[i].exp;
 
-				if (exp < _level)
+				if (exp < _acc)
 				{
 					return levelDataList[i - 1];
 				}
@@ -41,18 +41,18 @@ namespace NorriLix
 				return levelDataList[1].exp;
 			}
 
-			int _level = 0;
+			int _acc = 0;
 			for (int i = 0; i < levelDataList.Count; i++)
 			{
-				_level += levelDataList[i].exp;
+				_acc += levelDataList[i].exp;
 
-				if (exp < _level)
+				if (exp < _acc)
 				{
 					return levelDataList[i].exp;
 				}
 			}
 
-			return _level;
+			return _acc;
 		}
 
 		public int GetCurrentExp(int exp)
