@@ -158,7 +158,7 @@ public class GamePlayController : MonoBehaviour
                 // waitAddScore during the animation are still included, because the sum is read
                 // from waitAddScore at that moment.
                 score = ((int.Parse(score) + int.Parse(waitAddScore))) + string.Empty;
-                scoreLabel.text = score + string.Empty;
+                scoreLabel.text = score;
                 waitAddScore = 0 + string.Empty;
                 isAnimatingScore = false;
                 cntAddScore = 0;
@@ -376,25 +376,25 @@ public class GamePlayController : MonoBehaviour
                 _value += settingConfig.ScorePerCard;
             }
         }
-        int b = 0;
+        int bonus = 0;
         if (SpecialController.Instance.PassiveBonusScore > 0)
         {
             // Every bonus is a percentage of the base _value and is added separately, so they do
             // not compound. Base 200 with passive 10, combo 3 and bonus time 50 gives 20 + 60 +
             // 100, total 380. Each part is truncated to int.
-            b += (int)(_value * ((float)SpecialController.Instance.PassiveBonusScore / 100));
+            bonus += (int)(_value * ((float)SpecialController.Instance.PassiveBonusScore / 100));
         }
         if (SpecialController.Instance.Combo > 0)
         {
-            b += (int)((float)_value * (float)((float)SpecialController.Instance.Combo * 0.1f));
+            bonus += (int)(_value * (SpecialController.Instance.Combo * 0.1f));
         }
         if (isBonusTime)
         {
-            b += (int)(_value * ((float)bonusScore / 100));
+            bonus += (int)(_value * ((float)bonusScore / 100));
         }
-        _value += b;
+        _value += bonus;
 
-        CardControl lightningCard = SpecialController.Instance.CheckLightning(_value);
+        SpecialController.Instance.CheckLightning(_value);
         waitAddScore = (int.Parse(waitAddScore) + _value) + string.Empty;
         if (!isAnimatingScore)
         {
@@ -414,7 +414,7 @@ public class GamePlayController : MonoBehaviour
         power++;
         // The fill shrinks as power grows. With maxPower 5 and power 2 it is 0.6, and it reaches 0
         // at full power.
-        powerSpr.fillAmount = (float)(maxPower - power) / (float)maxPower;
+        powerSpr.fillAmount = (float)(maxPower - power) / maxPower;
         // The button uses >= and a not-yet-enabled check, while the sound uses ==, so both happen
         // once, when the meter first fills.
         if (power >= maxPower && !powerBT.isEnabled)
@@ -433,13 +433,12 @@ public class GamePlayController : MonoBehaviour
     }
     private void BackPowerBTToNormal()
     {
-        TweenScale.Begin(powerBT.gameObject, 0.25f, Vector3.one * 1f);
+        TweenScale.Begin(powerBT.gameObject, 0.25f, Vector3.one);
     }
 
     private void AddCoin(string value)
     {
-        int bf = int.Parse(coin) + int.Parse(value);
-        coin = bf + string.Empty;
+        coin = int.Parse(coin) + int.Parse(value) + string.Empty;
         coinLB.text = coin;
     }
     public void ResetPower()
@@ -456,24 +455,24 @@ public class GamePlayController : MonoBehaviour
     /// </summary>
     private void SetupStarterCard()
     {
-        List<int> exceptCookNumber = new List<int>();
+        List<int> exceptIndexes = new List<int>();
         if (playerProfile.currentCharacter == "[string]")
         {
             playerProfile.currentCharacter = characterConfig.characterDataList[5].id;
-            exceptCookNumber.Add(5);
+            exceptIndexes.Add(5);
         }
 
         AnimationCharacterControl.Instance.Character(PlayerDataManager.Instance.currentCharacter);
         starterCharacterList.Add(characterConfig.GetCharacterDataByID(PlayerDataManager.Instance.currentCharacter));
-        exceptCookNumber.Add(characterConfig.characterDataList.IndexOf(starterCharacterList[0]));
+        exceptIndexes.Add(characterConfig.characterDataList.IndexOf(starterCharacterList[0]));
         for (int i = 0; i < 4; i++)
         {
             int rand = UnityEngine.Random.Range(0, characterConfig.characterDataList.Count);
-            while (exceptCookNumber.Contains(rand))
+            while (exceptIndexes.Contains(rand))
             {
                 rand = UnityEngine.Random.Range(0, characterConfig.characterDataList.Count);
             }
-            exceptCookNumber.Add(rand);
+            exceptIndexes.Add(rand);
             starterCharacterList.Add(characterConfig.characterDataList[rand]);
         }
 
@@ -844,7 +843,7 @@ public class GamePlayController : MonoBehaviour
         startSpr.MakePixelPerfect();
         SoundController.Instance.PlaySFX(SoundController.SFXType.READY);
         startSpr.transform.localScale = Vector3.zero;
-        TweenScale tween = TweenScale.Begin(startSpr.gameObject, 0.5f, Vector3.one);
+        TweenScale.Begin(startSpr.gameObject, 0.5f, Vector3.one);
         startBlackPanel.transform.localPosition = Vector3.zero;
         yield return new WaitForSeconds(0.7f);
         yield return new WaitForSeconds(1.1f);
@@ -857,16 +856,9 @@ public class GamePlayController : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
         startSpr.transform.localPosition = Vector3.up * 10000;
         startBlackPanel.transform.localPosition = Vector3.up * 10000;
-        CardControl[,] cs = cards;
-        int cGLength = cs.GetLength(0);
-        int cGLength2 = cs.GetLength(1);
-        for (int j = 0; j < cGLength; j++)
+        foreach (CardControl card in cards)
         {
-            for (int k = 0; k < cGLength2; k++)
-            {
-                CardControl card = cs[j, k];
-                card.CloseCard();
-            }
+            card.CloseCard();
         }
         // Shows the limit including any time added before the start.
         timeLB.text = string.Empty + TimeLimit;
@@ -919,24 +911,17 @@ public class GamePlayController : MonoBehaviour
         // the mode change.
         ResetSelectedCard(true);
         isShowAllCard = true;
-        CardControl[,] cs = cards;
-        int cGLength = cs.GetLength(0);
-        int cGLength2 = cs.GetLength(1);
-        for (int j = 0; j < cGLength; j++)
+        foreach (CardControl card in cards)
         {
-            for (int k = 0; k < cGLength2; k++)
+            if (!SpecialController.Instance.IsSpecialCard(card))
             {
-                CardControl card = cs[j, k];
-                if (!SpecialController.Instance.IsSpecialCard(card))
+                if (card.status != CardControl.Status.OPEN)
                 {
-                    if (card.status != CardControl.Status.OPEN)
-                    {
-                        card.MustOpenCard();
-                    }
-                    else
-                    {
-                        card.ResetCardForShowAll();
-                    }
+                    card.MustOpenCard();
+                }
+                else
+                {
+                    card.ResetCardForShowAll();
                 }
             }
         }
@@ -947,24 +932,17 @@ public class GamePlayController : MonoBehaviour
         }
         ResetSelectedCard(true);
         isShowAllCard = false;
-        CardControl[,] cs2 = cards;
-        int cGLength3 = cs2.GetLength(0);
-        int cGLength4 = cs2.GetLength(1);
-        for (int j = 0; j < cGLength3; j++)
+        foreach (CardControl card in cards)
         {
-            for (int k = 0; k < cGLength4; k++)
+            if (!SpecialController.Instance.IsSpecialCard(card))
             {
-                CardControl card = cs2[j, k];
-                if (!SpecialController.Instance.IsSpecialCard(card))
+                if (!card.IsStartingCard)
                 {
-                    if (!card.IsStartingCard)
-                    {
-                        card.MustCloseCard();
-                    }
-                    else
-                    {
-                        card.WaitCloseCard();
-                    }
+                    card.MustCloseCard();
+                }
+                else
+                {
+                    card.WaitCloseCard();
                 }
             }
         }
@@ -997,10 +975,8 @@ public class GamePlayController : MonoBehaviour
     }
     public void DestroyCard(string type)
     {
-        string crossType = type;
-
         List<CardControl> destroyCard = new List<CardControl>();
-        if (crossType == "cross")
+        if (type == "cross")
         {
             // Cross centre is (maxX/2, maxY/2), which is (2,2) on the 4 by 5 grid. The neighbour
             // indexes need at least 3 by 3.
@@ -1027,22 +1003,15 @@ public class GamePlayController : MonoBehaviour
                 destroyCard.Add(cards[cardX, cardY + 1]);
             }
         }
-        else if (crossType == "all")
+        else if (type == "all")
         {
-            CardControl[,] cs = cards;
-            int cGLength = cs.GetLength(0);
-            int cGLength2 = cs.GetLength(1);
-            for (int j = 0; j < cGLength; j++)
+            foreach (CardControl card in cards)
             {
-                for (int k = 0; k < cGLength2; k++)
+                // "all" takes every Normal card, including ones already deleting.
+                // ShowAnimDeleting drops those later.
+                if (card.Type == CardType.Normal)
                 {
-                    CardControl card = cs[j, k];
-                    // "all" takes every Normal card, including ones already deleting.
-                    // ShowAnimDeleting drops those later.
-                    if (card.Type == CardType.Normal)
-                    {
-                        destroyCard.Add(card);
-                    }
+                    destroyCard.Add(card);
                 }
             }
         }
@@ -1170,18 +1139,11 @@ public class GamePlayController : MonoBehaviour
     /// </summary>
     public void DoubleBombCard(List<CardControl> _destroyCard)
     {
-        CardControl[,] cs = cards;
-        int cGLength = cs.GetLength(0);
-        int cGLength2 = cs.GetLength(1);
-        for (int j = 0; j < cGLength; j++)
+        foreach (CardControl card in cards)
         {
-            for (int k = 0; k < cGLength2; k++)
+            if (card.Type == CardType.Normal && !_destroyCard.Contains(card))
             {
-                CardControl card = cs[j, k];
-                if (card.Type == CardType.Normal && !_destroyCard.Contains(card))
-                {
-                    _destroyCard.Add(card);
-                }
+                _destroyCard.Add(card);
             }
         }
         if (_destroyCard.Contains(selectingCard))
@@ -1199,17 +1161,17 @@ public class GamePlayController : MonoBehaviour
     /// </summary>
     private void SelectCrossCard(List<CardControl> _destroyCard, bool onX)
     {
-        int value = 0;
+        int count = 0;
         if (onX)
         {
-            value = maxX;
+            count = maxX;
         }
         else
         {
-            value = maxY;
+            count = maxY;
         }
 
-        for (int i = 0; i < value; i++)
+        for (int i = 0; i < count; i++)
         {
             if (onX)
             {
@@ -1235,49 +1197,35 @@ public class GamePlayController : MonoBehaviour
     /// </summary>
     private IEnumerator GameOverDestroyPowerCard()
     {
-        CardControl[,] cs = cards;
-        int cGLength = cs.GetLength(0);
-        int cGLength2 = cs.GetLength(1);
-        for (int j = 0; j < cGLength; j++)
+        foreach (CardControl card in cards)
         {
-            for (int k = 0; k < cGLength2; k++)
-            {
-                CardControl card = cs[j, k];
 
-                if (!SpecialController.Instance.IsSpecialCard(card))
-                {
-                    card.MustOpenCard();
-                }
+            if (!SpecialController.Instance.IsSpecialCard(card))
+            {
+                card.MustOpenCard();
             }
         }
         yield return new WaitForSeconds(settingConfig.animationData.FlipCardDuration + 2);
         List<CardControl> _destroyCard = new List<CardControl>();
         int _value = 0;
         int bonus = 0;
-        CardControl[,] cs2 = cards;
-        int cGLength3 = cs2.GetLength(0);
-        int cGLength4 = cs2.GetLength(1);
-        for (int j = 0; j < cGLength3; j++)
+        foreach (CardControl card in cards)
         {
-            for (int k = 0; k < cGLength4; k++)
+            if (card.Type == CardType.Normal && card.cardData.id == PlayerDataManager.Instance.currentCharacter)
             {
-                CardControl card = cs2[j, k];
-                if (card.Type == CardType.Normal && card.cardData.id == PlayerDataManager.Instance.currentCharacter)
+                _destroyCard.Add(card);
+                card.DeleteCard();
+                ParticleController.Instance.ShowParticleOnPosition(ParticleController.ParticleType.LASTBONUS, card.gameObject);
+                AddCoin(card.Coin + string.Empty);
+                SetPower();
+                _value += settingConfig.ScorePerMyCharacterCard;
+                waitAddScore = (int.Parse(waitAddScore) + settingConfig.ScorePerMyCharacterCard) + string.Empty;
+                if (!isAnimatingScore)
                 {
-                    _destroyCard.Add(card);
-                    card.DeleteCard();
-                    ParticleController.Instance.ShowParticleOnPosition(ParticleController.ParticleType.LASTBONUS, card.gameObject);
-                    AddCoin(card.Coin + string.Empty);
-                    SetPower();
-                    _value += settingConfig.ScorePerMyCharacterCard;
-                    waitAddScore = (int.Parse(waitAddScore) + settingConfig.ScorePerMyCharacterCard) + string.Empty;
-                    if (!isAnimatingScore)
-                    {
-                        cntAddScore = 0;
-                        isAnimatingScore = true;
-                    }
-                    yield return new WaitForSeconds(0.3f);
+                    cntAddScore = 0;
+                    isAnimatingScore = true;
                 }
+                yield return new WaitForSeconds(0.3f);
             }
         }
         if (SpecialController.Instance.PassiveBonusScore > 0)
@@ -1286,7 +1234,7 @@ public class GamePlayController : MonoBehaviour
         }
         if (SpecialController.Instance.Combo > 0)
         {
-            bonus += (int)((float)_value * (float)((float)SpecialController.Instance.Combo * 0.1f));
+            bonus += (int)(_value * (SpecialController.Instance.Combo * 0.1f));
         }
         if (isBonusTime)
         {
